@@ -78,6 +78,7 @@ namespace _297___Final_prog
 		powerup curPowerup;
 
 		double gameOverTime;
+		KeyboardState prevKeys;
 
 		public Game1()
 		{
@@ -218,7 +219,7 @@ namespace _297___Final_prog
 					gameState = states.Menu;
 					gameOverTime = gameTime.TotalGameTime.TotalSeconds;
 				}
-				if (Keyboard.GetState().GetPressedKeys().Length > 0 || GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.A) || GamePad.GetState(PlayerIndex.Two).IsButtonDown(Buttons.A))
+				if (Array.Exists(Keyboard.GetState().GetPressedKeys(), key => prevKeys.IsKeyUp(key)) || GamePad.GetState(PlayerIndex.One).IsButtonDown(Buttons.A) || GamePad.GetState(PlayerIndex.Two).IsButtonDown(Buttons.A))
 				{
 					gameState = states.Menu;
 					gameOverTime = gameTime.TotalGameTime.TotalSeconds;
@@ -271,6 +272,7 @@ namespace _297___Final_prog
 					this.Exit();
 				}
 			}
+			prevKeys = Keyboard.GetState();
 		}
 
 		protected void handleball(GameTime gameTime)

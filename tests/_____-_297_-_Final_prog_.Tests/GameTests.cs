@@ -196,6 +196,7 @@ namespace _297___Final_prog.Tests
 			{
 				g["ballp"] = new Vector2(100, 716);
 				g["ballv"] = new Vector2(0, 100);
+				TestGame.Hold(Keys.Left); // still held when the game ends: not a key press
 				g.Step(2);
 				Expect(g, "gameState", "GameOver");
 				Expect(g, "curlose", "one");
